@@ -92,7 +92,7 @@ namespace Util
         public static string RemoveAcentosCaracteres(string value)
         {
             string vowels = "ãõâêîôûáéíóúàèìòùüäçÃÕÂÊÎÔÛÁÉÍÓÚÀÈÌÒÙÜÄÇ¿";
-            string notVowels = "aoaeiouaeiouaeiouuaCAOAEIOUAEIOUAEIOUUAC ";
+            string notVowels = "aoaeiouaeiouaeiouuacAOAEIOUAEIOUAEIOUUAC ";
             for (int i = 0; i < vowels.Length; i++)
             {
                 while (value.IndexOf(vowels.Substring(i, 1)) >= 0)
