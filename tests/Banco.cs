@@ -58,6 +58,29 @@ namespace Testes
             return parametros;
         }
 
+        /// <summary>
+        /// Grava o cliente "Cliente A" com duas conexões de dois tipos e as devolve, ordenadas por Host.
+        /// </summary>
+        public static Model.SGDB[] InsereCliente(string serial)
+        {
+            Dao.ConexaoPG conpg = Conexao();
+            Model.SGDB[] bancos =
+            {
+                new() { Host = "srv-ms", Porta = "1433", Usuario = "sa", Senha = "s1", Database = "erp", TipoSGDB = "SQL Server" },
+                new() { Host = "srv-pg", Porta = "5432", Usuario = "pg", Senha = "s2", Database = "web", TipoSGDB = "PostgreSQL" }
+            };
+            conpg.ExecutarQuery("INSERT INTO sistema.cliente (nome, nserie) VALUES (@nome, @nserie)", Parametros("nome", "Cliente A", "nserie", serial));
+            foreach (Model.SGDB b in bancos)
+            {
+                conpg.ExecutarQuery(@"WITH tipo AS (INSERT INTO sistema.tiposgdb (descricao, sigla) VALUES (@tipo, @tipo) RETURNING id)
+                    INSERT INTO sistema.conexoes (id_cliente, id_tiposgdb, servidor, porta, usuario, senha, databasename)
+                    SELECT c.id, tipo.id, @servidor, @porta, @usuario, @senha, @databasename FROM sistema.cliente c, tipo WHERE c.nserie = @nserie",
+                    Parametros("tipo", b.TipoSGDB, "servidor", b.Host, "porta", b.Porta, "usuario", b.Usuario, "senha", b.Senha, "databasename", b.Database, "nserie", serial));
+            }
+
+            return bancos;
+        }
+
         public const string InsereAcesso = "INSERT INTO controle.acesso (acesstoken, ativo) VALUES (@token, @ativo)";
     }
 }
