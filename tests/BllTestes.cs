@@ -44,11 +44,13 @@ namespace Testes
         {
             File.Delete(Banco.CaminhoConfig);
 
-            new Bll.BllControle();
+            Bll.BllControle bll = new Bll.BllControle();
 
             string modelo = File.ReadAllText(Banco.CaminhoConfig);
             Assert.Equal(new Model.Configuracao().ToString(), modelo);
             Assert.Contains("\"Recalcular\": false", modelo);
+            // Com o modelo vazio, a consulta falha ao conectar, não por referência nula.
+            Assert.Throws<Exception>(() => bll.ValidaToken("token"));
         }
 
         [Fact]
@@ -74,8 +76,8 @@ namespace Testes
             Bll.BllControle bll = Banco.NovaBll("senha_errada");
 
             Assert.Throws<Exception>(() => bll.ValidaToken("token"));
-            // GetSGDBBySerial devolve null no erro, como para um serial desconhecido.
-            Assert.Null(bll.GetSGDBBySerial("serial"));
+            // O erro não se passa por um serial desconhecido.
+            Assert.Throws<Exception>(() => bll.GetSGDBBySerial("serial"));
         }
     }
 }

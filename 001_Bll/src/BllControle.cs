@@ -14,6 +14,7 @@ namespace Bll
             if (!File.Exists(caminho))
             {
                 Model.Configuracao configuracaoPadrao = new();
+                configuracao = configuracaoPadrao;
                 File.WriteAllText(caminho, configuracaoPadrao.ToString());
             }
             else

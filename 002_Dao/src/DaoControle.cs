@@ -17,8 +17,7 @@ namespace Dao
         }
 
         /// <summary>
-        /// Returns null when the serial matches no row, or when any error occurs, so failure and
-        /// absence look alike.
+        /// Returns null when the serial matches no row; an error is thrown to the caller.
         /// </summary>
         public Cliente GetSGDBBySerial(string serial)
         {
@@ -60,11 +59,9 @@ namespace Dao
 
                 return result;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any rows read before the error are still returned, so the list of connections
-                // can be partial.
-                return result;
+                throw new Exception(ex.Message);
             }
         }
 
