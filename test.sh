@@ -23,5 +23,5 @@ comoPostgres "$bin/pg_ctl" -D "$dados/pg" -l "$dados/pg.log" -w \
     -o "-c listen_addresses=127.0.0.1 -p $PGPORT -k $dados" start >/dev/null
 
 psql -q -d postgres -c "CREATE DATABASE $PGDATABASE"
-psql -q -v ON_ERROR_STOP=1 -f 002_Dao/sql/schema.sql
+psql -q -v ON_ERROR_STOP=1 -f Dao/sql/schema.sql
 dotnet test --no-build
