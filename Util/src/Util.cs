@@ -91,13 +91,13 @@ namespace Util
 
         public static string RemoveAcentosCaracteres(string value)
         {
-            string vowels = "ãõâêîôûáéíóúàèìòùüäçÃÕÂÊÎÔÛÁÉÍÓÚÀÈÌÒÙÜÄÇ¿";
-            string notVowels = "aoaeiouaeiouaeiouuacAOAEIOUAEIOUAEIOUUAC ";
-            for (int i = 0; i < vowels.Length; i++)
+            string comAcento = "ãõâêîôûáéíóúàèìòùüäçÃÕÂÊÎÔÛÁÉÍÓÚÀÈÌÒÙÜÄÇ¿";
+            string semAcento = "aoaeiouaeiouaeiouuacAOAEIOUAEIOUAEIOUUAC ";
+            for (int i = 0; i < comAcento.Length; i++)
             {
-                while (value.IndexOf(vowels.Substring(i, 1)) >= 0)
+                while (value.IndexOf(comAcento.Substring(i, 1)) >= 0)
                 {
-                    value = value.Replace((vowels.Substring(i, 1)), notVowels.Substring(i, 1));
+                    value = value.Replace(comAcento.Substring(i, 1), semAcento.Substring(i, 1));
                 }
             }
 
